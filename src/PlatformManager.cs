@@ -23,7 +23,7 @@ public class SteamManager : PALManager
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		get
         {
-            return null;
+            return s_instance;
         }
 	}
 
@@ -33,7 +33,7 @@ public class SteamManager : PALManager
     public static bool Initialized
 	{
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		get { return false; }
+		get { return Instance != null && Instance.m_bInitialized; }
 	}
 
     /// <summary>
@@ -44,11 +44,12 @@ public class SteamManager : PALManager
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         get
         {
-            return null;
+            return _gameTransitions;
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         set
         {
+            _gameTransitions = value;
         }
     }
 
@@ -56,6 +57,7 @@ public class SteamManager : PALManager
     [MonoPInvokeCallback(typeof(SteamAPIWarningMessageHook_t))]
     protected static void SteamAPIDebugTextHook(int nSeverity, StringBuilder pchDebugText)
 	{
+        Debug.LogWarning(pchDebugText);
     }
 
     protected SteamAPIWarningMessageHook_t m_SteamAPIWarningMessageHook;
@@ -65,32 +67,112 @@ public class SteamManager : PALManager
     [RuntimeInitializeOnLoadMethod(RuntimeInitializeLoadType.SubsystemRegistration)]
     private static void InitOnPlayMode()
     {
+        // Entering play mode without a domain reload keeps statics, so the session starts anew here.
+        s_EverInitialized = false;
+        s_instance = null;
     }
 #endif
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     protected virtual void Awake()
 	{
+        // Only one manager may exist; another one removes itself.
+        if (s_instance != null)
+        {
+            Destroy(gameObject);
+            return;
+        }
+        s_instance = this;
+
+        if (s_EverInitialized)
+        {
+            // Steam is started once a session.
+            throw new System.Exception("Tried to Initialize the SteamAPI twice in one session!");
+        }
+
+        // The manager lives for the whole session, across scene loads.
+        DontDestroyOnLoad(gameObject);
+
+        m_bInitialized = SteamAPI.Init();
+        if (!m_bInitialized)
+        {
+            Debug.LogError("[Steamworks] SteamAPI.Init() failed: Steam is not running, or steam_appid.txt is missing from the working folder.");
+            return;
+        }
+        s_EverInitialized = true;
+
+        Achievements = new SteamAchievementsAPI();
+        Authentication = new SteamAuthenticationAPI();
+        DLC = new SteamDLCAPI();
+        GameSave = new SteamGameSaveAPI();
+        _gameTransitions = new SteamGameTransitionHandler();
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     private void Start()
     {
+        if (!m_bInitialized)
+        {
+            return;
+        }
+
+        Achievements.Initialize();
+        DLC.Initialize();
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     protected virtual void OnEnable()
 	{
+        if (!m_bInitialized)
+        {
+            return;
+        }
+
+        // Steam's warnings go to the log.
+        if (m_SteamAPIWarningMessageHook == null)
+        {
+            m_SteamAPIWarningMessageHook = new SteamAPIWarningMessageHook_t(SteamAPIDebugTextHook);
+            SteamClient.SetWarningMessageHook(m_SteamAPIWarningMessageHook);
+        }
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     protected override void OnDestroy()
 	{
+        // Only the live manager shuts Steam down.
+        if (s_instance != this)
+        {
+            return;
+        }
+        s_instance = null;
+
+        if (!m_bInitialized)
+        {
+            return;
+        }
+
+        base.OnDestroy();
+        SteamAPI.Shutdown();
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     protected override void Update()
 	{
+        // The blank stays for its first frames, then goes.
+        if (_blankCanvas != null && --_blankFrames <= 0)
+        {
+            Destroy(_blankCanvas.gameObject);
+            _blankCanvas = null;
+        }
+
+        if (!m_bInitialized)
+        {
+            return;
+        }
+
+        // Steam's callbacks are delivered here, once a frame.
+        SteamAPI.RunCallbacks();
+        base.Update();
     }
 
     bool _screenBlanked;
@@ -100,11 +182,24 @@ public class SteamManager : PALManager
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     private void CreateScreenBlank()
     {
+        // A black image on a canvas drawn over everything else covers the whole screen.
+        var blank = new GameObject("ScreenBlank");
+        DontDestroyOnLoad(blank);
+        _blankCanvas = blank.AddComponent<Canvas>();
+        _blankCanvas.renderMode = RenderMode.ScreenSpaceOverlay;
+        _blankCanvas.sortingOrder = short.MaxValue;
+        blank.AddComponent<Image>().color = Color.black;
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     private void OnApplicationFocus(bool focus)
     {
+        // Only the first time the window gets focus.
+        if (focus && !_screenBlanked)
+        {
+            _screenBlanked = true;
+            CreateScreenBlank();
+        }
     }
 }
 
@@ -115,25 +210,25 @@ namespace PlatformAbstractionLayer.Steam {
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static UserID ToUserID(this CSteamID steamID)
         {
-            return default(UserID);
+            return CreateUserID(steamID.m_SteamID);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static CSteamID ToSteamID(this UserID userID)
         {
-            return default(CSteamID);
+            return new CSteamID(userID.RawID);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static UserID CreateUserID(ulong rawSteamID)
         {
-            return default(UserID);
+            return new UserID(rawSteamID);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static UserID GetPALUserID(this LobbyInvite_t param)
         {
-            return default(UserID);
+            return CreateUserID(param.m_ulSteamIDUser);
         }
     }
 }

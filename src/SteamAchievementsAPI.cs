@@ -44,6 +44,14 @@ namespace PlatformAbstractionLayer.Steam
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void Initialize()
         {
+            _mismatchedStatIds = new System.Collections.Generic.HashSet<string>();
+            _statsToValidate = new Dictionary<string, int>();
+
+            _onUserStatsStoredCallback = Callback<UserStatsStored_t>.Create(OnUserStatsStored);
+            _onUserAchievementStoredCallback = Callback<UserAchievementStored_t>.Create(OnUserAchievementStored);
+            _onUserStatsReceivedCallback = Callback<UserStatsReceived_t>.Create(OnUserStatsReceived);
+
+            _fetchingStats = SteamUserStats.RequestCurrentStats();
         }
 
         /// <summary>
@@ -54,7 +62,8 @@ namespace PlatformAbstractionLayer.Steam
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public Task<bool> IsAchievementComplete(string id)
         {
-            return Task.FromResult(false);
+            SteamUserStats.GetAchievement(id, out bool achieved);
+            return Task.FromResult(achieved);
         }
 
         /// <summary>
@@ -66,6 +75,8 @@ namespace PlatformAbstractionLayer.Steam
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public Task MarkAchievementComplete(string id)
         {
+            SteamUserStats.SetAchievement(id);
+            StoreStats();
             return Task.CompletedTask;
         }
 
@@ -111,24 +122,38 @@ namespace PlatformAbstractionLayer.Steam
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public Task<int> GetStatProgress(string statID)
         {
-            return Task.FromResult(0);
+            SteamUserStats.GetStat(statID, out int progress);
+            return Task.FromResult(progress);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public Task SetStatProgress(string statID, int progress, int target)
         {
+            // Steam keeps the target in the achievement's settings, so it is not sent.
+            SteamUserStats.SetStat(statID, progress);
+            StoreStats();
             return Task.CompletedTask;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void ValidateStatProgress(string statID, int progress)
         {
+            // Checked in Update once the requested stats have arrived.
+            _statsToValidate[statID] = progress;
+            if (!_fetchingStats)
+            {
+                _fetchingStats = SteamUserStats.RequestCurrentStats();
+            }
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public Task<int> GetAchievementProgressLimits(string id, int target)
         {
-            return Task.FromResult(0);
+            if (SteamUserStats.GetAchievementProgressLimits(id, out int minProgress, out int maxProgress))
+            {
+                return Task.FromResult(maxProgress);
+            }
+            return Task.FromResult(target);
         }
 
         /// <summary>
@@ -214,6 +239,20 @@ namespace PlatformAbstractionLayer.Steam
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void Update()
         {
+            if (_fetchingStats || _statsToValidate.Count == 0)
+            {
+                return;
+            }
+
+            foreach (var stat in _statsToValidate)
+            {
+                SteamUserStats.GetStat(stat.Key, out int progress);
+                if (progress != stat.Value)
+                {
+                    _mismatchedStatIds.Add(stat.Key);
+                }
+            }
+            _statsToValidate.Clear();
         }
     }
 }

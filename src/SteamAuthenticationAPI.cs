@@ -31,6 +31,11 @@ namespace PlatformAbstractionLayer.Steam
         /// </summary>
         readonly Callback<GetTicketForWebApiResponse_t> _authTicketResponseCallback;
 
+        public SteamAuthenticationAPI()
+        {
+            _authTicketResponseCallback = Callback<GetTicketForWebApiResponse_t>.Create(OnAuthTicketCallback);
+        }
+
         /// <summary>
         /// Authenticates with Steam Online Services. This should be the first function
         /// that is called, before any calls to GetAuthTicket
@@ -38,8 +43,17 @@ namespace PlatformAbstractionLayer.Steam
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public Task<UserID> AuthenticateToPlatform()
         {
-            //user is not connected
-            return Task.FromResult(UserID.NullUserID);
+            if (!SteamManager.Initialized)
+            {
+                //user is not connected
+                return Task.FromResult(UserID.NullUserID);
+            }
+
+            if (_authenticateToSteamTask == null)
+            {
+                _authenticateToSteamTask = AuthenticateToSteam();
+            }
+            return _authenticateToSteamTask;
         }
 
         /// <summary>
@@ -58,18 +72,32 @@ namespace PlatformAbstractionLayer.Steam
         {
             // The documented order is to await AuthenticateToPlatform first. Calling this earlier
             // can block while the Steam client contacts its servers.
+            var user = await AuthenticateToPlatform();
+            if (user != UserID.NullUserID)
+            {
+                return SteamUser.BLoggedOn();
+            }
             return false;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public bool IsAuthenticated()
         {
-            return false;
+            return _authenticateToSteamTask != null && _authenticateToSteamTask.IsCompletedSuccessfully && _authenticateToSteamTask.Result != UserID.NullUserID;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void CancelAuthentication()
         {
+            _authenticateToSteamTask = null;
+
+            var pending = new List<Tuple<TaskCompletionSource<string>, HAuthTicket>>(_authTickets.Values);
+            _authTickets.Clear();
+            foreach (var ticket in pending)
+            {
+                SteamUser.CancelAuthTicket(ticket.Item2);
+                ticket.Item1.TrySetCanceled();
+            }
         }
 
         /// <summary>
@@ -79,12 +107,31 @@ namespace PlatformAbstractionLayer.Steam
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         void OnAuthTicketCallback(GetTicketForWebApiResponse_t callback)
         {
+            foreach (var entry in _authTickets)
+            {
+                if (!entry.Value.Item2.Equals(callback.m_hAuthTicket))
+                {
+                    continue;
+                }
+
+                _authTickets.Remove(entry.Key);
+                if (callback.m_eResult == EResult.k_EResultOK)
+                {
+                    // Web APIs take the ticket as a hex string.
+                    entry.Value.Item1.SetResult(BitConverter.ToString(callback.m_rgubTicket, 0, callback.m_cubTicket).Replace("-", string.Empty));
+                }
+                else
+                {
+                    entry.Value.Item1.SetException(new Exception($"Steam web API ticket failed: {callback.m_eResult}"));
+                }
+                return;
+            }
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public Task<string> GetAuthTicket()
         {
-            return Task.FromResult(string.Empty);
+            return GetAuthTicket(string.Empty);
         }
 
         /// <summary>
@@ -93,12 +140,22 @@ namespace PlatformAbstractionLayer.Steam
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public async Task<string> GetAuthTicket(string domain)
         {
-            return string.Empty;
+            if (!_authTickets.TryGetValue(domain, out var ticket))
+            {
+                ticket = Tuple.Create(new TaskCompletionSource<string>(), SteamUser.GetAuthTicketForWebApi(AUTH_IDENTITY));
+                _authTickets[domain] = ticket;
+            }
+            return await ticket.Item1.Task;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         async Task<UserID> AuthenticateToSteam()
         {
+            if (SteamUser.BLoggedOn())
+            {
+                return SteamUser.GetSteamID().ToUserID();
+            }
+
             //not logged on
             return UserID.NullUserID;
         }
@@ -106,7 +163,7 @@ namespace PlatformAbstractionLayer.Steam
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public Task<string> GetAuthToken()
         {
-            return Task.FromResult(string.Empty);
+            return GetAuthTicket();
         }
 
         /// <summary>
@@ -116,9 +173,18 @@ namespace PlatformAbstractionLayer.Steam
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public async Task<UserID> WaitForAuthenticateToPlatform()
         {
-            // Returns UserID.NullUserID when no user is signed in, so callers should check for it
-            // rather than for null.
-            return UserID.NullUserID;
+            while (SteamManager.Initialized && !SteamUser.BLoggedOn())
+            {
+                await Task.Yield();
+            }
+
+            if (!SteamManager.Initialized)
+            {
+                // Returns UserID.NullUserID when no user is signed in, so callers should check for it
+                // rather than for null.
+                return UserID.NullUserID;
+            }
+            return await AuthenticateToPlatform();
         }
 
         //helper for release image
@@ -127,7 +193,7 @@ namespace PlatformAbstractionLayer.Steam
         public Task<int> GetEnvironment()
         {
             // Callers compare the result against 0 to detect production.
-            return Task.FromResult(1);
+            return Task.FromResult(Debug.isDebugBuild ? 1 : 0);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -138,7 +204,7 @@ namespace PlatformAbstractionLayer.Steam
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public string GetClientId()
         {
-            return string.Empty;
+            return SteamUtils.GetAppID().m_AppId.ToString();
         }
     }
 }

@@ -16,10 +16,12 @@ namespace PlatformAbstractionLayer.Steam
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             add
             {
+                _onDLCInstalled += value;
             }
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             remove
             {
+                _onDLCInstalled -= value;
             }
         }
 
@@ -30,7 +32,7 @@ namespace PlatformAbstractionLayer.Steam
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public bool HasDLC(string id)
         {
-            return false;
+            return SteamApps.BIsDlcInstalled(new AppId_t(uint.Parse(id)));
         }
 
         /// <summary>
@@ -39,6 +41,18 @@ namespace PlatformAbstractionLayer.Steam
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void Initialize()
         {
+            _dlcInstalledCallback = Callback<DlcInstalled_t>.Create(OnSteamDLCInstalled);
+        }
+
+        /// <summary>
+        /// Kept in a field so that Steam keeps delivering the callback.
+        /// </summary>
+        Callback<DlcInstalled_t> _dlcInstalledCallback;
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        void OnSteamDLCInstalled(DlcInstalled_t param)
+        {
+            _onDLCInstalled?.Invoke(param.m_nAppID.m_AppId.ToString());
         }
 
         /// <summary>
@@ -47,6 +61,8 @@ namespace PlatformAbstractionLayer.Steam
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void OnDestroy()
         {
+            _onDLCInstalled = null;
+            _dlcInstalledCallback = null;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
