@@ -12,9 +12,8 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// Plays Unity's part for a test: a new play-mode session in a folder of its own, SteamManager on a
-/// GameObject, and frames that send Update and then run the continuations that awaits posted to
-/// the main thread, as Unity's player loop does.
+/// Plays Unity's part: a new play-mode session in a folder of its own, SteamManager on a GameObject,
+/// and frames that send Update, then run what awaits posted to the main thread.
 /// </summary>
 sealed class Engine : SynchronizationContext, IDisposable
 {
@@ -71,9 +70,6 @@ sealed class Engine : SynchronizationContext, IDisposable
         return task.Result;
     }
 
-    /// <summary>
-    /// Steps a coroutine once a frame until it ends.
-    /// </summary>
     public void Run(IEnumerator coroutine)
     {
         for (var frame = 0; coroutine.MoveNext(); frame++)
