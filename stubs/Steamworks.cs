@@ -52,7 +52,7 @@ public static class SteamClientStandIn
     internal static readonly Dictionary<string, int> s_maxProgress = new Dictionary<string, int>();
 
     /// <summary>The signed-in user's Steam id.</summary>
-    public const ulong UserSteamID = 76561197960265729;
+    internal const ulong UserSteamID = 76561197960265729;
     /// <summary>Whether the client is connected to Steam's servers.</summary>
     public static bool LoggedOn = true;
     /// <summary>Web API tickets handed out and not cancelled.</summary>
