@@ -107,7 +107,7 @@ namespace PlatformAbstractionLayer.Steam
             // ClearAchievement changes only the client-side state. The StoreStats call that
             // follows is what sends the change to Steam.
             SteamUserStats.ClearAchievement(id);
-            SteamUserStats.StoreStats();
+            StoreStats();
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -116,7 +116,7 @@ namespace PlatformAbstractionLayer.Steam
             // Passing true also resets achievements, not just stats. Nothing on Steam changes
             // until the following StoreStats call.
             SteamUserStats.ResetAllStats(true);
-            SteamUserStats.StoreStats();
+            StoreStats();
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -173,9 +173,10 @@ namespace PlatformAbstractionLayer.Steam
             }
 
             // Set before calling Steam so that a re-entrant call during the store is deferred
-            // instead of overlapping it.
+            // instead of overlapping it. A rejected store sends no completion, so it clears it.
             _statStoreInProgress = true;
             var result = SteamUserStats.StoreStats();
+            _statStoreInProgress = result;
             Debug.Log($"StoreStats: {result}");
         }
 

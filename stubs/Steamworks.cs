@@ -159,7 +159,7 @@ public static class SteamUserStats
     static readonly Dictionary<string, int> s_stats = new Dictionary<string, int>();
 
     public static bool RequestCurrentStats() => Post(new UserStatsReceived_t());
-    public static bool StoreStats() => Post(new UserStatsStored_t());
+    public static bool StoreStats() => SteamClientStandIn.LoggedOn && Post(new UserStatsStored_t());
     public static bool GetAchievement(string pchName, out bool pbAchieved) => s_achievements.TryGetValue(pchName, out pbAchieved);
     public static bool SetAchievement(string pchName) => s_achievements[pchName] = true;
     public static bool GetStat(string pchName, out int pData) => s_stats.TryGetValue(pchName, out pData);

@@ -87,6 +87,13 @@ public class AchievementsTests
             Assert.Equal(1, stored);
             engine.Frames(3);
             Assert.Equal(2, stored);
+
+            SteamClientStandIn.LoggedOn = false;
+            engine.Manager.Achievements.StoreStats();
+            SteamClientStandIn.LoggedOn = true;
+            engine.Manager.Achievements.StoreStats();
+            engine.Frames();
+            Assert.Equal(3, stored);
         }
     }
 
