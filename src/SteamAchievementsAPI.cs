@@ -13,7 +13,7 @@ namespace PlatformAbstractionLayer.Steam
         /// Stat ids whose value did not match the expected value during validation. Callers query
         /// and clear entries through StatHasMismatch and RemoveMismatchStat.
         /// </summary>
-        System.Collections.Generic.HashSet<string> _mismatchedStatIds;
+        HashSet<string> _mismatchedStatIds;
         /// <summary>
         /// Pending stat values to check, keyed by stat id.
         /// </summary>
@@ -44,7 +44,7 @@ namespace PlatformAbstractionLayer.Steam
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void Initialize()
         {
-            _mismatchedStatIds = new System.Collections.Generic.HashSet<string>();
+            _mismatchedStatIds = new HashSet<string>();
             _statsToValidate = new Dictionary<string, int>();
 
             _onUserStatsStoredCallback = Callback<UserStatsStored_t>.Create(OnUserStatsStored);
@@ -149,7 +149,7 @@ namespace PlatformAbstractionLayer.Steam
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public Task<int> GetAchievementProgressLimits(string id, int target)
         {
-            if (SteamUserStats.GetAchievementProgressLimits(id, out int minProgress, out int maxProgress))
+            if (SteamUserStats.GetAchievementProgressLimits(id, out _, out int maxProgress))
             {
                 return Task.FromResult(maxProgress);
             }
